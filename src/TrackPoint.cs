@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.XPath;
 
@@ -19,15 +20,15 @@ namespace RunningStats {
 
 			XmlNode e;
 
-			if( !double.TryParse(tpNode.Attributes["lat"].Value, out latitude) ) {
+			if( !double.TryParse(tpNode.Attributes["lat"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out latitude) ) {
 				throw new ArgumentException(string.Format("Could not read a valid latitude from string {0}", tpNode.Attributes["lat"].Value));
 			}
-			if (!double.TryParse(tpNode.Attributes["lon"].Value, out longitude)) {
+			if (!double.TryParse(tpNode.Attributes["lon"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out longitude)) {
 				throw new ArgumentException(string.Format("Could not read a valid longitude from string {0}", tpNode.Attributes["lon"].Value));
 			}
 
 			e = tpNode.SelectSingleNode( "x:ele", xmlns );
-			if (e == null || !float.TryParse(e.InnerText, out elevation)) {
+			if (e == null || !float.TryParse(e.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out elevation)) {
 				throw new ArgumentException(string.Format("Could not read a valid elevation from string {0}", e == null ? null : e.InnerText));
 			}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using RunningStats;
 using Xunit;
@@ -12,8 +13,11 @@ public class TrackTests {
 		return doc.SelectSingleNode("x:gpx/x:trk/x:trkseg", xmlns);
 	}
 
-	[Fact]
-	public void ReadsSegmentPointsInOrder() {
+	[Theory]
+	[InlineData("")]
+	[InlineData("de-DE")]
+	public void ReadsSegmentPointsInOrder(string culture) {
+		CultureInfo.CurrentCulture = new CultureInfo(culture);
 		XmlNamespaceManager xmlns;
 		XmlNode node = segment(
 			"<trkpt lat='51.5' lon='-0.25'><ele>12.5</ele><time>2026-05-01T07:00:00Z</time>"
