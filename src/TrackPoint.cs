@@ -115,14 +115,14 @@ namespace RunningStats {
 
 				// Formula 16
 				sigma = Math.Atan2(sinSigma, cosSigma);
-				double sinAlpha = Math.Asin(cosU1 * cosU2 * sinL / sinSigma);
-				cosSqrAlpha = sqr( Math.Cos(sinAlpha));
+				double alpha = Math.Asin(cosU1 * cosU2 * sinL / sinSigma);
+				cosSqrAlpha = sqr( Math.Cos(alpha));
 				cos2SigmaM = cosSigma - 2 * sinU1 * sinU2 / cosSqrAlpha;
 				double c = Flattening / 16 * cosSqrAlpha * (4 + Flattening * (4 - 3 * cosSqrAlpha));
 
 				// formula (15)
 				lambda = L;
-				L = dlon + (1-c) * Flattening * Math.Sin(sinAlpha) * (sigma + c * sinSigma * (cos2SigmaM + c * cosSigma * (-1 + 2 * sqr(cos2SigmaM))));
+				L = dlon + (1-c) * Flattening * Math.Sin(alpha) * (sigma + c * sinSigma * (cos2SigmaM + c * cosSigma * (-1 + 2 * sqr(cos2SigmaM))));
 			}
 
 			// Indicates the calculation has failed, this is because of nearly antipodal points.
